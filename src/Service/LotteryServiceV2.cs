@@ -32,7 +32,7 @@ namespace JALVINO.Mall.Service.Service
             {
                 if (MSConfig.IsTest)
                 {
-                    return _test_url;
+                    return MSConfig.Settings["TestStoreUrl"] ?? _test_url;
                 }
                 else
                 {

@@ -224,7 +224,7 @@ namespace JALVINO.Mall.Service.Service
             var url = string.Empty;
             if (MSConfig.IsTest)
             {
-                url = string.Format("{0}{1}", _test_base, UrlAddress);
+                url = string.Format("{0}{1}", MSConfig.Settings["TestApiBase"] ?? _test_base, UrlAddress);
             }
             else
             {

@@ -1,0 +1,15 @@
+namespace JALVINO.Mall.Service.Model.Web
+{
+    /// <summary>
+    /// 抽奖记录分页请求
+    /// </summary>
+    public class LRecordRequest : RequestBase
+    {
+        /// <summary>
+        /// 页码，从 1 开始
+        /// </summary>
+        public int pageNo { get; set; }
+
+        public int pageSize { get; set; }
+    }
+}
