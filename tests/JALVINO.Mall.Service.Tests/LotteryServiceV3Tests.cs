@@ -41,6 +41,32 @@ namespace JALVINO.Mall.Service.Tests
         }
 
         [Fact]
+        public void Invoke_ServerTakesChances_SameOrderAgainRefused()
+        {
+            TestStub.Use();
+            TestDb.SetCampaign(1, null);
+
+            Assert.True(new LotteryServiceV3().Invoke(TestDb.Order("A1", 250m)).Success);
+            Assert.Contains(TestStub.Server.LotteryRecords, r => (string)r["orderNo"] == "A1" && (int)r["addTimes"] == 5);
+
+            Assert.False(new LotteryServiceV3().Invoke(TestDb.Order("A1", 250m)).Success);
+            Assert.Empty(TestDb.LostRows());
+        }
+
+        [Fact]
+        public void Invoke_WrongKey_ReloadsFromSystemParamAndRetries()
+        {
+            TestStub.Use();
+            TestDb.SetCampaign(1, null);
+            var key = MSConfig.PrivateKey;
+            MSConfig.PrivateKey = "wrongwrongwrong!";
+
+            Assert.True(new LotteryServiceV3().Invoke(TestDb.Order("K1", 150m)).Success);
+            Assert.Equal(key, MSConfig.PrivateKey);
+            Assert.Contains(TestStub.Server.LotteryRecords, r => (string)r["orderNo"] == "K1");
+        }
+
+        [Fact]
         public void Invoke_ConditionRules_PickTierOrNothing()
         {
             Unreachable();
