@@ -54,7 +54,7 @@ namespace JALVINO.Mall.Service.Business
         /// </summary>
         public List<MItem> GetSaleItems(List<string> flowNos)
         {
-            return _access.Query<MItem>("select flow_no as flowno, item_no as itemno, cls_no as clsno, brand_no as brandno from sale_item where flow_no = any(@p0)", flowNos.ToArray());
+            return _access.Query<MItem>("select flow_no as flowno, item_no as itemno, cls_no as clsno, brand_no as brandno from sale_item where flow_no = any(@p0)", (object)flowNos.ToArray());
         }
 
         /// <summary>

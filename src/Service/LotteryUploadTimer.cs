@@ -105,8 +105,12 @@ namespace JALVINO.Mall.Service.Service
         {
             // 加载服务端丢失抽奖数据
             List<RewardLose> listReward = LoadServerData();
-            // 未满足条件数据，退出
-            if (_cacheList.Count == 0) return;
+            // 没有待上传数据：只写回不满足条件的标记（"3"），退出
+            if (_cacheList.Count == 0)
+            {
+                if (listReward != null && listReward.Count > 0) OnInvokeCompleted(listReward);
+                return;
+            }
 
             // 大于500条时，只读取前500条
             List<LotteryTime> listTime;
