@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds the solution and runs its tests under Mono and Xvfb against a local PostgreSQL.
+# Builds the solution (library, stand-in, example, tests) and runs the tests under Mono and Xvfb against a local PostgreSQL.
 # Installs what is missing (run as root), starts PostgreSQL and makes the tests' role and database.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -18,4 +18,5 @@ sql() { su postgres -c "psql -qtAc \"$1\""; }
 [ "$(sql "select 1 from pg_roles where rolname = 'mallservice'")" = 1 ] || sql "create role mallservice login password 'mallservice'"
 [ "$(sql "select 1 from pg_database where datname = 'mallservice_test'")" = 1 ] || sql "create database mallservice_test owner mallservice"
 
-MONO_IOMAP=all xvfb-run -a dotnet test JALVINO.Mall.Service.slnx
+dotnet build JALVINO.Mall.Service.slnx
+MONO_IOMAP=all xvfb-run -a dotnet test JALVINO.Mall.Service.slnx --no-build
