@@ -27,7 +27,7 @@ namespace JALVINO.Mall.Service.Example
             var items = args.Skip(2).Select(no => new MItem { FlowNo = args[0], ItemNo = no }).ToList();
             var order = new MOrder { FlowNo = args[0], CardId = "card-" + args[0], OpenId = "open-" + args[0], PayAmt = decimal.Parse(args[1]), Items = items };
             var chances = new LotteryServiceV3().Invoke(order);
-            Console.WriteLine("Chances for {0}: {1}", order.FlowNo, chances == null ? "no campaign met" : chances.Success ? "granted" : "kept as lost");
+            Console.WriteLine("Chances for {0}: {1}", order.FlowNo, chances == null ? "no campaign met" : chances.Success ? "granted" : "not granted");
 
             var records = new LRecordService().Invoke(new LRecordRequest { pageNo = 1, pageSize = 10 });
             Console.WriteLine("Lottery records: {0}", records.Message);
