@@ -89,6 +89,7 @@ namespace JALVINO.Mall.Service.Service
                     var getInfo = new RewardLose();
                     getInfo.flow_no = callback.orderNo;
                     getInfo.card_id = callback.cardId;
+                    getInfo.openid = callback.openid;
                     getInfo.branch_no = MSConfig.BranchNo;
                     getInfo.lottery_activity_id = UData.TryParseLong(callback.lotteryActivityId);
                     getInfo.git_value = callback.addTimes;
@@ -127,7 +128,7 @@ namespace JALVINO.Mall.Service.Service
                     if (info.Conditions == null || info.Conditions.Count == 0) return null;
                     foreach (var item in order.Items)
                     {
-                        if (info.Conditions.Exists(c => c.no.StartsWith(item.ClsNo, StringComparison.CurrentCultureIgnoreCase)))
+                        if (info.Conditions.Exists(c => item.ClsNo.StartsWith(c.no, StringComparison.CurrentCultureIgnoreCase)))
                         {
                             flag = true;
                             break;
@@ -139,7 +140,7 @@ namespace JALVINO.Mall.Service.Service
                     if (info.Conditions == null || info.Conditions.Count == 0) return null;
                     foreach (var item in order.Items)
                     {
-                        if (info.Conditions.Exists(c => c.no.StartsWith(item.BrandNo, StringComparison.CurrentCultureIgnoreCase)))
+                        if (info.Conditions.Exists(c => item.BrandNo.StartsWith(c.no, StringComparison.CurrentCultureIgnoreCase)))
                         {
                             flag = true;
                             break;
@@ -194,6 +195,7 @@ namespace JALVINO.Mall.Service.Service
         {
             var response = InvokeService<AddLotteryTimeResponse>(listData);
             var result = new MInvokeResult();
+            result.Message = response.message;
             switch (response.code)
             {
                 //成功

@@ -22,6 +22,7 @@ namespace JALVINO.Mall.Service.Util
         public string ErrorFileName { get; set; }
         public bool Enable { get; set; }
         public ULog()
+            : this(new string[0])
         {
 
         }

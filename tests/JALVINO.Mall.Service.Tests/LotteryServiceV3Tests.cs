@@ -33,6 +33,7 @@ namespace JALVINO.Mall.Service.Tests
             var row = Assert.Single(TestDb.LostRows());
             Assert.Equal("F1", row.flow_no);
             Assert.Equal("card-F1", row.card_id);
+            Assert.Equal("open-F1", row.openid);
             Assert.Equal("B01", row.branch_no);
             Assert.Equal(201, row.lottery_activity_id);
             Assert.Equal(1, row.git_value);
@@ -70,7 +71,7 @@ namespace JALVINO.Mall.Service.Tests
         public void Invoke_ConditionRules_PickTierOrNothing()
         {
             Unreachable();
-            // condition type, its JSON, amount paid, the activity stored (0: nothing stored)
+            // condition type, its JSON (a class or brand code covers the codes it begins), amount paid, the activity stored (0: nothing stored)
             var cases = new object[][]
             {
                 new object[] { 1, null, 250m, 203L },
@@ -80,8 +81,10 @@ namespace JALVINO.Mall.Service.Tests
                 new object[] { 2, null, 600m, 0L },
                 new object[] { 3, "[{\"no\":\"C1\"}]", 100m, 201L },
                 new object[] { 3, "[{\"no\":\"C2\"}]", 100m, 0L },
+                new object[] { 3, "[{\"no\":\"C\"}]", 100m, 201L },
                 new object[] { 4, "[{\"no\":\"B1\"}]", 200m, 203L },
                 new object[] { 4, "[{\"no\":\"B2\"}]", 200m, 0L },
+                new object[] { 4, "[{\"no\":\"B\"}]", 200m, 203L },
             };
             for (int i = 0; i < cases.Length; i++)
             {
@@ -111,6 +114,10 @@ namespace JALVINO.Mall.Service.Tests
             var error = File.ReadAllText(Path.Combine(folder, "errortest", "error(" + date + ").txt"));
             Assert.Contains("outer", error);
             Assert.Contains("inner", error);
+
+            // A logger made with no folder writes beside the dll.
+            new ULog().Error(new Exception("no folder"));
+            Assert.Contains("no folder", File.ReadAllText(Path.Combine(Path.GetDirectoryName(folder), "error(" + date + ").txt")));
         }
     }
 }
