@@ -63,9 +63,9 @@ namespace JALVINO.Mall.Service.Service
             if (_timer == null)
             {
                 _business = new DBAccess();
-                // One-shot timer: first run after 5 seconds, period -1 so it never repeats by
-                // itself; TryRun re-arms it.
-                _timer = new Timer(TryRun, null, 5000, -1);
+                // One-shot timer: first run after 5 seconds, period Timeout.Infinite so it never
+                // repeats by itself; TryRun re-arms it.
+                _timer = new Timer(TryRun, null, 5000, Timeout.Infinite);
             }
         }
 
@@ -95,7 +95,7 @@ namespace JALVINO.Mall.Service.Service
 
             // Re-armed only after the pass finishes, so the next run starts Interval ms after this
             // one ends, not after it began.
-            _timer.Change(Interval, -1);
+            _timer.Change(Interval, Timeout.Infinite);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace JALVINO.Mall.Service.Service
 
             // InvokeWithSuccess may shrink listTime in place, so only entries it keeps are removed
             // from the cache and recorded below.
-            string response = InvokeWithSuccess(listTime);
+            string uploadFlag = InvokeWithSuccess(listTime);
 
             // 同步服务端丢失抽奖
             if (listTime.Count > 0)
@@ -145,18 +145,18 @@ namespace JALVINO.Mall.Service.Service
                     r.lottery_activity_id = UData.TryParseLong(time.lotteryActivityId);
                     r.git_value = time.addTimes;
                     // Every record in this batch carries the same flag: "1", "2" or empty.
-                    r.upload_flag = response;
+                    r.upload_flag = uploadFlag;
                     listReward.Add(r);
                 }
             }
 
-            if ((listReward != null) && (listReward.Count > 0))
+            if (listReward != null && listReward.Count > 0)
             {
                 OnInvokeCompleted(listReward);
             }
         }
 
-        private List<JALVINO.Mall.Service.Model.DB.RewardLose> LoadServerData()
+        private List<RewardLose> LoadServerData()
         {
             // Server data is fetched only once the cache is empty, so no new lost records are
             // pulled while earlier ones are still waiting to upload.
@@ -269,7 +269,7 @@ namespace JALVINO.Mall.Service.Service
         /// <returns></returns>
         private string InvokeWithSuccess(List<LotteryTime> listData)
         {
-            string response = string.Empty;
+            string uploadFlag = string.Empty;
             AddLotteryTimeResponse result = InvokeService<AddLotteryTimeResponse>(listData);
             // 1000 keeps the whole batch. 2001 keeps only the order numbers listed in result.data.
             // 2002 keeps the batch with flag "2". Any other code empties the list, so nothing
@@ -277,20 +277,20 @@ namespace JALVINO.Mall.Service.Service
             switch (result.code)
             {
                 case 1000:
-                    response = "1";
+                    uploadFlag = "1";
                     break;
                 case 2001:
                     listData.RemoveAll(d => !result.data.Contains(d.orderNo));
-                    response = "1";
+                    uploadFlag = "1";
                     break;
                 case 2002:
-                    response = "2";
+                    uploadFlag = "2";
                     break;
                 default:
                     listData.Clear();
                     break;
             }
-            return response;
+            return uploadFlag;
         }
 
         /// <summary>
