@@ -86,15 +86,15 @@ namespace JALVINO.Mall.Service.Service
                 var loseList = new List<RewardLose>();
                 foreach (var callback in requestData)
                 {
-                    var getInfo = new RewardLose();
-                    getInfo.flow_no = callback.orderNo;
-                    getInfo.card_id = callback.cardId;
-                    getInfo.openid = callback.openid;
-                    getInfo.branch_no = MSConfig.BranchNo;
-                    getInfo.lottery_activity_id = UData.TryParseLong(callback.lotteryActivityId);
-                    getInfo.git_value = callback.addTimes;
-                    getInfo.order_amount = order.PayAmt;
-                    loseList.Add(getInfo);
+                    var loseInfo = new RewardLose();
+                    loseInfo.flow_no = callback.orderNo;
+                    loseInfo.card_id = callback.cardId;
+                    loseInfo.openid = callback.openid;
+                    loseInfo.branch_no = MSConfig.BranchNo;
+                    loseInfo.lottery_activity_id = UData.TryParseLong(callback.lotteryActivityId);
+                    loseInfo.git_value = callback.addTimes;
+                    loseInfo.order_amount = order.PayAmt;
+                    loseList.Add(loseInfo);
                 }
                 OnInvokeCompleted(loseList);
                 return result;
@@ -155,7 +155,7 @@ namespace JALVINO.Mall.Service.Service
             PrizeItem prize = null;
             foreach (var item in info.PrizeItems)
             {
-                if ((payAmt >= item.order_amount))
+                if (payAmt >= item.order_amount)
                 {
                     if (prize == null)
                     {
@@ -313,16 +313,16 @@ namespace JALVINO.Mall.Service.Service
 
         protected override object PrepareWorking(object argument)
         {
-            var _biz = _business.Create<LotteryV3Biz>();
-            return _biz.GetPayRewardInfo();
+            var biz = _business.Create<LotteryV3Biz>();
+            return biz.GetPayRewardInfo();
         }
 
         protected override bool CompleteWorking(object argument)
         {
             var listInfo = argument as List<RewardLose>;
             if (listInfo == null || listInfo.Count == 0) return true;
-            var _biz = _business.Create<LotteryV3Biz>();
-            _biz.InsertRewardLoseData(listInfo);
+            var biz = _business.Create<LotteryV3Biz>();
+            biz.InsertRewardLoseData(listInfo);
             return true;
         }
     }
