@@ -11,7 +11,6 @@ namespace JALVINO.Mall.Service.Util
         static string _appPath;
         static ULog()
         {
-            _appPath = string.Empty;
             _appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
 
