@@ -13,6 +13,8 @@ if [ -n "$missing" ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing
 fi
 
+# A socket lock left by a server that is no longer running would stop the start.
+pg_isready -q || rm -f /var/run/postgresql/.s.PGSQL.*.lock
 service postgresql start
 sql() { su postgres -c "psql -qtAc \"$1\""; }
 [ "$(sql "select 1 from pg_roles where rolname = 'mallservice'")" = 1 ] || sql "create role mallservice login password 'mallservice'"
